@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Syrivo.ScanLib;
 
 namespace Syrivo.ScanLib.Example
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
-using Syrivo.ScanLib;
 using Xunit;
 
 // The scanner stand-in keeps one device state, so the tests run one at a time.
